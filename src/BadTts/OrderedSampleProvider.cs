@@ -65,9 +65,12 @@ class OrderedSampleProvider : ISampleProvider
     private EmptySampleProvider pauseProvider;
     public long PauseLength {
         get => pauseLength;
-        // The gap provider gets the new size too, but Positions and Length keep the old gap size
-        // until SetOrder rebuilds them.
-        set => pauseLength = pauseProvider.Length = value;
+        // The gap provider gets the new size too, and SetOrder rebuilds Positions and Length with it.
+        set
+        {
+            pauseLength = pauseProvider.Length = value;
+            SetOrder(Order);
+        }
     }
     public long Position;
 
@@ -104,15 +107,16 @@ class OrderedSampleProvider : ISampleProvider
         Length = 0;
 
         // sets up Positions and Length
-        for (var i = 1; i < Positions.Length; i++)
+        for (var i = 1; i <= Positions.Length; i++)
         {
-            // Each entry starts where the one before it ends. For example, order {1,0,2} with a
-            // source of 88200 bytes and a 10000-byte pause gives Positions {0, 88200, 98200} and
-            // Length 98200; checked throws on overflow.
+            // Each entry starts where the one before it ends. For example, order {1,0,2} with
+            // sources of 88200 bytes and a 10000-byte pause gives Positions {0, 88200, 98200} and
+            // Length 186400; checked throws on overflow.
             var source = SafeOrder(Order[i - 1]);
             var length = source == 0 ? pauseProvider.Length : Sources[source - 1].Length;
             Length = checked(Length + length);
-            Positions[i] = Positions[i - 1] + length;
+            if (i < Positions.Length)
+                Positions[i] = Positions[i - 1] + length;
         }
     }
 
@@ -124,12 +128,13 @@ class OrderedSampleProvider : ISampleProvider
         if (Positions.Length > 0)
             Positions[0] = 0;
 
-        for (var i = 1; i < Positions.Length; i++)
+        for (var i = 1; i <= Positions.Length; i++)
         {
             var source = SafeOrder(Order[i - 1]);
             var length = source == 0 ? pauseProvider.Length : Sources[source - 1].Length;
             Length = checked(Length + length);
-            Positions[i] = Positions[i - 1] + length;
+            if (i < Positions.Length)
+                Positions[i] = Positions[i - 1] + length;
         }
     }
 
@@ -140,7 +145,7 @@ class OrderedSampleProvider : ISampleProvider
         // Under Repeat neither branch returns, so reading goes on from Position.
         if (Position >= Length)
         {
-            if (EndBehavior == ProviderEndBehavior.None)
+            if (EndBehavior == ProviderEndBehavior.Stop)
             {
                 return 0;
             }
