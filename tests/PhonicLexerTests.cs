@@ -39,5 +39,13 @@ namespace BadTts.Tests
             // "sh" before s and h, a rest for each space, one l of two, long a before k-e, final e dropped.
             Assert.Equal("sh,i,p,_,b,e,l,_,m,a:,k", Speak("ship bell make", sorted));
         }
+
+        [Fact]
+        public void TokenizeStringDropsALetterWithoutAClipAndGoesOn()
+        {
+            var sorted = PhonicLexer.SortSamples("abcdefghijklmnopqrstuvwyz".Select(c => Plain(c.ToString())).Append(Plain("sh")).Append(Plain("th")).ToArray());
+
+            Assert.Equal("f,o,_,j,u,m,p,s", Speak("fox jumps", sorted));
+        }
     }
 }

@@ -168,8 +168,8 @@ namespace BadTts
         /// <summary>
         /// Greedy longest-match scan. The window [start, end] shrinks from the right until a token
         /// matches, then moves past it. Index 0 stands for a rest; any other token is a sample
-        /// index plus one. A window with no match just shrinks, so a letter that has no sample is
-        /// dropped.
+        /// index plus one. A window with no match shrinks; a single letter with no match is moved
+        /// past, so a letter that has no sample is dropped and the scan goes on.
         /// </summary>
         public static int[] TokenizeString(string input, int start, int end, int step, PhonicsParser.PhonicSample[] sortedSamples)
         {
@@ -308,6 +308,10 @@ namespace BadTts
                         if (sample.phonic.intonation == targetIntonation) score++;
                         return score;
                     }).First() + 1);
+                }
+                else if (end == start)
+                {
+                    iter();
                 }
             } while (--end >= start);
 
