@@ -35,7 +35,16 @@ namespace BadTts
             int len = 0;
             for (int i = 0; i < samples.Length; i++)
             {
-                waveSegments.Add(new WaveFileReader(samples[i].sample));
+                try
+                {
+                    waveSegments.Add(new WaveFileReader(samples[i].sample));
+                }
+                catch
+                {
+                    // A clip that fails to open releases the readers opened before it.
+                    waveSegments.ForEach(v => v.Dispose());
+                    throw;
+                }
 
                 // The longest literal sets the lexer's window width.
                 if (samples[i].phonic.literal.Length > len)
