@@ -196,7 +196,7 @@ class OrderedSampleProvider : ISampleProvider
             }
         }
 
-        long count2 = readResult;
+        long advancedCount = readResult;
 
         // A short read means the entry ended, and the rest of the buffer comes from the next entry
         // only; it wraps to entry 0 only under Repeat.
@@ -207,35 +207,35 @@ class OrderedSampleProvider : ISampleProvider
             {
                 loopNextIndex %= Positions.Length;
 
-                // A -1 entry restarts the sequence: Position and count2 are zeroed, so only the
-                // samples read from entry 0 advance it.
+                // A -1 entry restarts the sequence: Position and advancedCount are zeroed, so only
+                // the samples read from entry 0 advance it.
                 if (Order[loopNextIndex] == -1)
                 {
                     Position = 0;
                     loopNextIndex = 0;
-                    count2 = 0;
+                    advancedCount = 0;
                 }
-                var next_order = SafeOrder(Order[loopNextIndex]);
+                var nextOrder = SafeOrder(Order[loopNextIndex]);
                 {
-                    int readResult2;
-                    if (next_order == 0)
+                    int nextReadResult;
+                    if (nextOrder == 0)
                     {
                         pauseProvider.Position = 0;
-                        readResult2 = pauseProvider.Read(buffer, offset + readResult, count - readResult);
+                        nextReadResult = pauseProvider.Read(buffer, offset + readResult, count - readResult);
                     }
                     else
                     {
-                        Sources[next_order - 1].Position = 0;
-                        readResult2 = SourceProviders[next_order - 1].Read(buffer, offset + readResult, count - readResult);
+                        Sources[nextOrder - 1].Position = 0;
+                        nextReadResult = SourceProviders[nextOrder - 1].Read(buffer, offset + readResult, count - readResult);
                     }
-                    readResult += readResult2;
-                    count2 += readResult2;
+                    readResult += nextReadResult;
+                    advancedCount += nextReadResult;
                 }
             }
         }
 
         // Floats read times 4 gives bytes, so 300 floats move Position forward by 1200.
-        Position = checked(Position + count2 * WaveFormat.BitsPerSample / 8);
+        Position = checked(Position + advancedCount * WaveFormat.BitsPerSample / 8);
 
         // Repeat wraps the overshoot back into the sequence; otherwise Position stays at Length,
         // so the next call takes the end branch.
