@@ -14,9 +14,9 @@ namespace BadTts
         /// </summary>
         private static readonly string[] DIGITS = { "zearo", "won", "twoo", "three", "four", "five", "six", "seven", "ate", "nine", "ten", "eleven", "twelve", "thirteen", "fourteen", "fifteen" };
         /// <summary>
-        /// DECIMALS[d - 2] is the tens word for digit d, from 2 (twenty) to 9.
+        /// TENS[d - 2] is the tens word for digit d, from 2 (twenty) to 9.
         /// </summary>
-        private static readonly string[] DECIMALS = { "twenty", "thirty", "fourty", "fifty", "sixty", "seventy", "atey", "ninety" };
+        private static readonly string[] TENS = { "twenty", "thirty", "fourty", "fifty", "sixty", "seventy", "atey", "ninety" };
 
         /// <summary>
         /// Longest literal first, so a multi-letter clip such as "sh" is found before its single
@@ -145,7 +145,7 @@ namespace BadTts
             {
                 for (int i = 0; i < DIGITS.Length; i++)
                 {
-                    input = input.Replace(d.ToString() + i.ToString(), DECIMALS[d - 2] + (i > 0 ? DIGITS[i] : ""));
+                    input = input.Replace(d.ToString() + i.ToString(), TENS[d - 2] + (i > 0 ? DIGITS[i] : ""));
                 }
             }
 
@@ -192,7 +192,7 @@ namespace BadTts
                     end = Math.Min(start + step, input.Length);
                 }
 
-                void tryAddToken(int v)
+                void addToken(int v)
                 {
                     tokens.Add(v);
                     iter();
@@ -200,11 +200,11 @@ namespace BadTts
 
                 // True when the window ends a word, meaning the next character is a rest or the
                 // text ends.
-                bool isString = end >= input.Length - 1 || IsRest(input[end + 1]);
+                bool endsWord = end >= input.Length - 1 || IsRest(input[end + 1]);
 
                 if (IsRest(testableString))
                 {
-                    tryAddToken(0);
+                    addToken(0);
                     continue;
                 }
                 else if (IsConsonant(testableString) && end < input.Length - 1 && input[end + 1].ToString().Equals(testableString, StringComparison.InvariantCultureIgnoreCase))
@@ -214,7 +214,7 @@ namespace BadTts
                     continue;
                 }
                 else if (testableString.Equals("e", StringComparison.InvariantCultureIgnoreCase) && end >= 2 && 
-                        IsConsonant(input[end - 1]) && isString && !IsRest(input[end - 2]) && !IsDigraph(input, 0, end - 1))
+                        IsConsonant(input[end - 1]) && endsWord && !IsRest(input[end - 2]) && !IsDigraph(input, 0, end - 1))
                 {
                     // drop trailing e
                     iter();
@@ -225,7 +225,7 @@ namespace BadTts
                 var targetVoice = PhonicsParser.PhonicVoice.Unvoiced;
                 var targetIntonation = PhonicsParser.PhonicIntonation.Flat;
 
-                if (IsVowel(testableString) && isString)
+                if (IsVowel(testableString) && endsWord)
                 {
                     targetLength = PhonicsParser.PhonicLength.Long;
                 }
@@ -299,7 +299,7 @@ namespace BadTts
                     // Score weights length and voice (2 each) above intonation (1).
                     // OrderByDescending is stable, so on a tie the earlier, longer-literal sample
                     // wins. +1 shifts past the rest token 0.
-                    tryAddToken(matchingTokens.OrderByDescending(token =>
+                    addToken(matchingTokens.OrderByDescending(token =>
                     {
                         var sample = sortedSamples[token];
                         int score = 0;
