@@ -159,7 +159,7 @@ namespace BadTts
             for (int i = DIGITS.Length - 1; i >= 0; i--)
             {
                 // Padding with spaces makes each number a separate word for the lexer.
-                input = input.Replace(i.ToString() ?? "", " " + DIGITS[i] + " ");
+                input = input.Replace(i.ToString(), " " + DIGITS[i] + " ");
             }
 
             return input;

@@ -53,7 +53,7 @@ namespace BadTts
                 }
             }
 
-            return new SpeechSampleProvider(samples, len, waveSegments.Select(v => (WaveStream)v).ToArray());
+            return new SpeechSampleProvider(samples, len, waveSegments.ToArray<WaveStream>());
         }
 
         public SpeechSampleProvider(PhonicsParser.PhonicSample[] samples, int lexerStep, WaveStream[] segments)
