@@ -1,6 +1,3 @@
-using NAudio.Wave;
-using System.Runtime;
-
 namespace BadTts
 {
     /// <summary>

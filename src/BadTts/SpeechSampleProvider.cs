@@ -1,6 +1,5 @@
 using Internal;
 using NAudio.Wave;
-using NAudio.Wave.SampleProviders;
 using System.Collections.Generic;
 
 namespace BadTts

@@ -1,5 +1,3 @@
-using NAudio.Wave.SampleProviders;
-
 namespace Internal {
     /// <summary>
     /// Setting identifiers for SoundTouch.
